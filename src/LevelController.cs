@@ -471,7 +471,7 @@ public class LevelController : MonoBehaviour {
                     }
                     else
                     {
-                        newObject.SendMessage("SetStartPosition", spawnType.IntroStartPosition);									
+                        newObject.SendMessage("SetStartPosition", spawnType.IntroStartPosition + _playerControls.GetPlayerPositionZ());									
                     }
 
 					yield return StartCoroutine(WaitAndDelay(spawnType.DelayNextSpawnBy));
