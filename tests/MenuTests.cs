@@ -5,6 +5,10 @@ using Xunit;
 /// <summary>Each test loads a scene from the host's builders and types commands as a player would.</summary>
 public class MenuTests {
   public MenuTests() {
+    Reset();
+  }
+
+  public static void Reset() {
     PlayerPrefs.DeleteAll();
     Utils.TimeTrialMode = true;
     Utils.BranoZoURL    = ScoreClientTests.FreeAddress();
