@@ -19,7 +19,7 @@ public static class Program {
     }
   }
 
-  /// <summary>Runs one command, then a frame.</summary>
+  /// <summary>Runs one command, then a frame; look prints the screen as the frame leaves it.</summary>
   public static void Run(string command) {
     var words = command.Split(' ', 3);
     var name  = words.Length > 1 ? words[1] : "";
@@ -38,9 +38,10 @@ public static class Program {
         Touch(name);
         break;
       case "look":
+        Engine.Frame();
         foreach (var go in Engine.Objects.Where(o => o.transform.parent == null).ToList())
           Look(go, "");
-        break;
+        return;
     }
     Engine.Frame();
   }
