@@ -86,8 +86,7 @@ public static class Program {
     // The game's camera follows 10 behind the player: what lies further back is off screen.
     var player = GameObject.Find("Player");
     if (!IsShown(go) || (player != null && go.transform.position.z < player.transform.position.z - 10)) return;
-    var line = indent + go.name;
-    if (go.transform.position.magnitude > 0) line += " at " + go.transform.position;
+    var line = indent + Engine.Describe(go);
     var label    = go.GetComponent<UILabel>();
     var sprite   = go.GetComponent<UISprite>();
     var box      = go.GetComponent<UICheckbox>();

@@ -91,7 +91,8 @@ namespace UnityEngine {
       return go;
     }
 
-    internal static string Describe(GameObject go) {
+    /// <summary>The name, and the position where it is not the origin.</summary>
+    public static string Describe(GameObject go) {
       var position = go.transform.position;
       return go.name + (position.magnitude > 0 ? " at " + position : "");
     }
@@ -234,7 +235,7 @@ namespace UnityEngine {
   }
 
   /// <summary>A yield of null waits a frame, WaitForSeconds that much game time, a Coroutine until
-  /// it ends, a WWW until it is done.</summary>
+  /// it ends; a WWW is done when made, so it waits a frame.</summary>
   public sealed class Coroutine {
     internal MonoBehaviour owner;
     internal IEnumerator routine;
@@ -250,7 +251,7 @@ namespace UnityEngine {
       _until = _wait is WaitForSeconds w ? Engine.Time + w.seconds - 1e-6 : 0;
     }
 
-    internal bool Ready() => Engine.FrameCount > _frame && Engine.Time >= _until && !(_wait is Coroutine c && !c.done) && !(_wait is WWW www && !www.isDone);
+    internal bool Ready() => Engine.FrameCount > _frame && Engine.Time >= _until && !(_wait is Coroutine c && !c.done);
   }
 
   public sealed class WaitForSeconds {
