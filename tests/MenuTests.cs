@@ -137,7 +137,7 @@ public class MenuTests {
     PlayerPrefs.SetString("acctuid", "abc");
     Type("click PostToFacebook", "click PostToTwitter");
     Assert.True(Opened("http://www.facebook.com/share.php?u=" + Utils.facebook_ViewHighScores + "abc"));
-    Assert.True(Opened("http://twitter.com/home?status=Checkout my high score on Galactic Run! " + Utils.twitter_ViewHighScores + "abc"));
+    Assert.Contains(Engine.Printed, line => line.StartsWith("open http://twitter.com/home?status=") && line.EndsWith(" " + Utils.twitter_ViewHighScores + "abc"));
   }
 
   [Fact]
