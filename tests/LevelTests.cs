@@ -36,6 +36,9 @@ public class LevelTests {
     Assert.Equal(LevelController.LevelStatuses.Play, _level.CurrentStatus);
     Assert.True(_level.LevelDifficulty > 0.5f);
     Assert.True(wideFighters > 0);
+    // Enemies fly in ahead of the player, wherever it has got to.
+    var player = GameObject.Find("Player").transform.position.z;
+    Assert.Contains(Spawned("EnemyFighter"), f => f.activeSelf && f.transform.position.z > player + 50);
     foreach (var name in new[] { "MineDropper", "MotherShip", "Pickup" })
       Assert.NotEmpty(Spawned(name));
     Assert.Empty(Spawned("Asteroid"));
