@@ -39,8 +39,9 @@ public static class Program {
         break;
       case "look":
         Engine.Frame();
+        var player = GameObject.Find("Player");
         foreach (var go in Engine.Objects.Where(o => o.transform.parent == null).ToList())
-          Look(go, "");
+          Look(go, "", player);
         return;
     }
     Engine.Frame();
@@ -82,9 +83,8 @@ public static class Program {
     target.SendMessage("OnTriggerEnter", player.GetComponent<Collider>(), SendMessageOptions.DontRequireReceiver);
   }
 
-  static void Look(GameObject go, string indent) {
-    // The game's camera follows 10 behind the player: what lies further back is off screen.
-    var player = GameObject.Find("Player");
+  /// <summary>The game's camera follows 10 behind the player: what lies further back is off screen.</summary>
+  static void Look(GameObject go, string indent, GameObject player) {
     if (!IsShown(go) || (player != null && go.transform.position.z < player.transform.position.z - 10)) return;
     var line = indent + Engine.Describe(go);
     var label    = go.GetComponent<UILabel>();
@@ -101,6 +101,6 @@ public static class Program {
     if (score != null) line += " score " + score.GetScore();
     Console.WriteLine(line);
     foreach (Transform child in go.transform)
-      Look(child.gameObject, indent + "  ");
+      Look(child.gameObject, indent + "  ", player);
   }
 }
