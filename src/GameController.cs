@@ -15,6 +15,5 @@ public class GameController {
 
   public void SetGameSpeed(float currentSpeed) {
     SpeedMultiplier = currentSpeed / MaxForwardSpeed * Time.deltaTime;
-    SpeedMultiplier = 0;
   }
 }

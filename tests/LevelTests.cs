@@ -27,6 +27,7 @@ public class LevelTests {
   public void LevelPlaysItsPatternsWithinTheirDifficulty() {
     Type("wait 2");
     Assert.Equal(LevelController.LevelStatuses.Intro, _level.CurrentStatus);
+    Assert.Equal(Time.deltaTime, GameController.GetInstance().SpeedMultiplier);
     var wideFighters = 0;
     PlayToThePortal(() => {
       var wide = Spawned("EnemyFighter").Count(f => f.activeSelf && Math.Abs(f.transform.position.x) > 10);
