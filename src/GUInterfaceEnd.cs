@@ -85,6 +85,12 @@ public class GUInterfaceEnd : MonoBehaviour {
     string SoundEnabled = PlayerPrefs.GetString("enbsnd", "True");
     string MusicEnabled = PlayerPrefs.GetString("endmsc", "True");
 
+    if (MusicEnabled == "False") {
+      musicSource.enabled = false;
+    } else {
+      musicSource.enabled = true;
+    }
+
     if (SoundEnabled == "False") {
       soundSource.enabled = false;
     } else {

@@ -117,7 +117,9 @@ public class MenuTests {
   public void GameOverKeepsTheBestScoreAndShowsTheChosenShip() {
     PlayerPrefs.SetString("highscr", "100");
     PlayerPrefs.SetString(Utils.SelectedShip, "Ship_11");
+    PlayerPrefs.SetString("endmsc", "False");
     EndWithScore(120);
+    Assert.False(Camera.main.GetComponent<AudioSource>().enabled);
     Assert.Equal("Final Score:\n120", Text("ScoreLabel"));
     Assert.Equal("120", PlayerPrefs.GetString("highscr"));
     Assert.Equal(new[] { "Ship_11" }, new[] { "Ship_07", "Ship_11", "Ship_15" }.Where(ship => GameObject.Find(ship) != null));
