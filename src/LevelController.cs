@@ -33,7 +33,7 @@ public class LevelController : MonoBehaviour {
 		/// PatternLayerMax must stay last, because its value sets how many queues are created.
 		/// </summary>
 		public enum PatternLayer { EnemyFighterLayer, MineDropperLayer, MotherShipLayer, BonusLayer, AsteroidLayer, TurretLayer, PatternLayerMax };
-		public LevelController.EnemyPattern.PatternLayer Layer;
+		public PatternLayer Layer;
 		public float PatternCooldown;
         public float MinDifficulty;
         public float MaxDifficulty;
@@ -42,7 +42,7 @@ public class LevelController : MonoBehaviour {
 	}
 	
 	// Class Members //
-	private const int PatternMax = (int)LevelController.EnemyPattern.PatternLayer.PatternLayerMax;
+	private const int PatternMax = (int)EnemyPattern.PatternLayer.PatternLayerMax;
 	
 	public float ItemDelayMax = 0.5f;
 	public SpawnType[] EnemiesFromBehind;
