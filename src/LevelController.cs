@@ -261,12 +261,9 @@ public class LevelController : MonoBehaviour {
         Platform2.Translate(0, -Random.Range(10, 30), 0);
         Platform3.Translate(0, -Random.Range(10, 30), 0);
 
-        var exploder = Platform1Alien.GetComponentInChildren<MeshExploder>();
-        exploder.Explode();
-        var exploder1 = Platform2Alien.GetComponentInChildren<MeshExploder>();
-        exploder1.Explode();
-        var exploder2 = Platform3Alien.GetComponentInChildren<MeshExploder>();
-        exploder2.Explode();
+        Platform1Alien.GetComponentInChildren<MeshExploder>().Explode();
+        Platform2Alien.GetComponentInChildren<MeshExploder>().Explode();
+        Platform3Alien.GetComponentInChildren<MeshExploder>().Explode();
 
         ToggleEnableForGroup(Platform1AlienRendererChildren, false);
         ToggleEnableForGroup(Platform2AlienRendererChildren, false);
@@ -309,12 +306,9 @@ public class LevelController : MonoBehaviour {
         Platform2Alien.Translate(0, -Random.Range(10, 30), 0);
         Platform3Alien.Translate(0, -Random.Range(10, 30), 0);
 
-        var exploder = Platform1.GetComponentInChildren<MeshExploder>();
-        exploder.Explode();
-        var exploder1 = Platform2.GetComponentInChildren<MeshExploder>();
-        exploder1.Explode();
-        var exploder2 = Platform3.GetComponentInChildren<MeshExploder>();
-        exploder2.Explode();
+        Platform1.GetComponentInChildren<MeshExploder>().Explode();
+        Platform2.GetComponentInChildren<MeshExploder>().Explode();
+        Platform3.GetComponentInChildren<MeshExploder>().Explode();
 
         Platform1Renderer.enabled = false;
 		Platform2Renderer.enabled = false;
